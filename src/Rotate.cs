@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Spins by speed degrees per frame on local axes, so rate follows frame rate.
+/// </summary>
+public class Rotate : MonoBehaviour {
+
+	public Vector3 speed;
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		transform.Rotate(speed, Space.Self);
+	}
+}
