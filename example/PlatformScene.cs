@@ -8,7 +8,7 @@ public static partial class Scenes {
 	static Animator Animated(GameObject g) => g.AddComponent<Animator>();
 
 	static void Platform() {
-		GameObject cam = Obj("Main Camera", V(0, 1, -10), tag: "MainCamera");
+		GameObject cam = Obj("MainCamera", V(0, 1, -10), tag: "MainCamera");
 		cam.AddComponent<Camera>();
 		PlatformCameraLerp follow = cam.AddComponent<PlatformCameraLerp>();
 

@@ -184,35 +184,38 @@ namespace UnityEngine {
 		/// trigger, else OnCollisionEnter(2D); trigger pairs that part get OnTriggerExit(2D).
 		/// </summary>
 		internal static void Contacts() {
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			List<(Collider a, Collider b, Vector3 point)> now = new List<(Collider, Collider, Vector3)>();
 			foreach (bool twoD in new[] { false, true }) {
 				List<Collider> all = Live(twoD).ToList();
-				string s = twoD ? "2D" : "";
 				for (int i = 0; i < all.Count; i++)
 					for (int j = i + 1; j < all.Count; j++) {
 						Collider a = all[i], b = all[j];
 						Component ra = Body(a, twoD), rb = Body(b, twoD);
-						if ((ra == null && rb == null) || ra == rb || a.gameObject == b.gameObject || !Overlap(a, b, twoD, out Vector3 point))
-							continue;
-						now.Add((a, b));
-						if (pairs.Contains((a, b)))
-							continue;
-						if (a.isTrigger || b.isTrigger) {
-							a.gameObject.SendMessage("OnTriggerEnter" + s, b);
-							b.gameObject.SendMessage("OnTriggerEnter" + s, a);
-						} else {
-							a.gameObject.SendMessage("OnCollisionEnter" + s, Hit(b, ra, rb, point, twoD));
-							b.gameObject.SendMessage("OnCollisionEnter" + s, Hit(a, rb, ra, point, twoD));
-						}
+						if ((ra != null || rb != null) && ra != rb && a.gameObject != b.gameObject && Overlap(a, b, twoD, out Vector3 point))
+							now.Add((a, b, point));
 					}
 			}
-			foreach ((Collider a, Collider b) in pairs.Except(now).ToList())
+			HashSet<(Collider, Collider)> before = pairs;
+			pairs = new HashSet<(Collider, Collider)>(now.Select(p => (p.a, p.b)));
+			// Pairs that part are told first, then pairs that meet.
+			foreach ((Collider a, Collider b) in before.Except(pairs))
 				if ((a.isTrigger || b.isTrigger) && Live(a is Collider2D).Contains(a) && Live(a is Collider2D).Contains(b)) {
 					string s = a is Collider2D ? "2D" : "";
 					a.gameObject.SendMessage("OnTriggerExit" + s, b);
 					b.gameObject.SendMessage("OnTriggerExit" + s, a);
 				}
-			pairs = now;
+			foreach ((Collider a, Collider b, Vector3 point) in now.Where(p => !before.Contains((p.a, p.b)))) {
+				bool twoD = a is Collider2D;
+				string s = twoD ? "2D" : "";
+				if (a.isTrigger || b.isTrigger) {
+					a.gameObject.SendMessage("OnTriggerEnter" + s, b);
+					b.gameObject.SendMessage("OnTriggerEnter" + s, a);
+				} else {
+					Component ra = Body(a, twoD), rb = Body(b, twoD);
+					a.gameObject.SendMessage("OnCollisionEnter" + s, Hit(b, ra, rb, point, twoD));
+					b.gameObject.SendMessage("OnCollisionEnter" + s, Hit(a, rb, ra, point, twoD));
+				}
+			}
 		}
 
 		static Component Body(Collider c, bool twoD) => twoD ? c.GetComponentInParent<Rigidbody2D>() : c.GetComponentInParent<Rigidbody>();
