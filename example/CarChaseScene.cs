@@ -52,7 +52,7 @@ public static partial class Scenes {
 
 		GameObject enemy = Obj("EnemyCar", tag: "Enemy");
 		CarScript car = enemy.AddComponent<CarScript>();
-		car.steerSpeed = 120;
+		car.steerSpeed = 180;
 		car.speed = 10;
 		car.frontSafeDistance = 5;
 		car.safeDistance = 3;

@@ -44,10 +44,10 @@ public class CarScript : MonoBehaviour {
 		distance = Vector3.Distance(ts.player.position, transform.position);
 		// The 0.5 margin on each side gives hysteresis so the shooting state does not flicker when
 		// distance hovers near attackDistance.
-		if(shooting && distance + 0.5f > attackDistance) {
+		if(shooting && distance - 0.5f > attackDistance) {
 			shooting = false;
 			CancelInvoke("Shoot");
-		} else if(!shooting && distance - 0.5f < attackDistance) {
+		} else if(!shooting && distance + 0.5f < attackDistance) {
 			shooting = true;
 			// Only one repeating Shoot runs at a time because shooting guards both branches;
 			// CancelInvoke must pair with it.

@@ -43,10 +43,10 @@ public class ControlCar : MonoBehaviour {
 
 		distance = Vector3.Distance(es.aiCar.transform.position, transform.position);
 		// A 1 unit margin on each side keeps shooting from toggling every frame at the range edge.
-		if(shooting && distance + 1f > attackDistance) {
+		if(shooting && distance - 1f > attackDistance) {
 			shooting = false;
 			CancelInvoke("Shoot");
-		} else if(!shooting && distance - 1f < attackDistance) {
+		} else if(!shooting && distance + 1f < attackDistance) {
 			shooting = true;
 			InvokeRepeating("Shoot", 0, 1);
 		}
@@ -141,6 +141,8 @@ public class ControlCar : MonoBehaviour {
 		Vector3 newRot = transform.eulerAngles;
 		newRot.x = 0;
 		newRot.z = 0;
+		transform.position = newPos;
+		transform.eulerAngles = newRot;
 		isReset = true;
 		StartCoroutine(DetectCollisions());
 	}

@@ -165,7 +165,7 @@ public class TrafficRunnerScript : MonoBehaviour {
    void Update()
    {
       // Uses unscaled time because GameOver sets timeScale to 0. The fill runs from 1 to 0 over
-      // saveMeDuration; when it reaches the end, ClickSaveMe runs.
+      // saveMeDuration; when it reaches the end, ClickSkip ends the game.
       if (saveMeEndtime > 0)
       {
          saveMeImage.fillAmount = (saveMeEndtime - Time.unscaledTime) / saveMeDuration;
@@ -173,7 +173,7 @@ public class TrafficRunnerScript : MonoBehaviour {
 
          if (saveMeEndtime < Time.unscaledTime)
          {
-            ClickSaveMe();
+            ClickSkip();
          }
       }
 
@@ -223,6 +223,7 @@ public class TrafficRunnerScript : MonoBehaviour {
    public void CollectPickup()
    {
       audsource.PlayOneShot(pickUp);
+      m_isPickupActive = false;
       Destroy(m_pickupGameObject);
       UpdateUI();
       Invoke("NewCollectable", pickupTime);
@@ -519,6 +520,7 @@ public class TrafficRunnerScript : MonoBehaviour {
       int y = Random.Range(0, m_spawnPoints.Count);
       m_pickupGameObject = (GameObject)Instantiate(powerUps[x], m_spawnPoints[y].position + Vector3.up * 2, Quaternion.Euler(Vector3.zero));
       m_pickupGameObject.SetActive(true);
+      m_isPickupActive = true;
       switch (x)
       {
          case 0:

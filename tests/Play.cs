@@ -5,11 +5,12 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts the example's host afresh: empty prefs, no advert, a new data folder.</summary>
+/// <summary>Starts the example's host afresh: empty prefs, no advert, a new data folder, a fixed seed.</summary>
 static class Play {
 	public static Host Start() {
 		PlayerPrefs.DeleteAll();
 		Time.timeScale = 1;
+		Random.InitState(1);
 		Physics2D.queriesHitTriggers = true;
 		Vungle.advertReady = false;
 		Vungle.played.Clear();
