@@ -86,17 +86,7 @@ public class StealthPlayerController : MonoBehaviour {
 		}
 		// Any other value leaves the key empty, and GetTarget indexes its dictionary directly, so
 		// an unmatched key throws rather than returning null.
-		Transform nextTarget = lastStop.GetComponent<StealthReceiveTargetTap> ().GetTarget (s);
-		if(nextTarget == null){
-			return;
-		}
-
-		destination = nextTarget.position;
-		doMove = true;
-		sourcePosition = transform.position;
-
-		// Only one move runs at a time; Update sets this back when the destination is reached.
-		isMovementEnabled = false;
+		ClickMakeMove(s);
 	}
 
 	public void ClickMakeMove(string dir){

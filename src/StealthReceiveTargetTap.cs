@@ -24,6 +24,13 @@ public class StealthReceiveTargetTap : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// A tap on this point asks the player to move toward it.
+	/// </summary>
+	void OnMouseDown() {
+		spc.MoveTo(transform);
+	}
+
+	/// <summary>
 	/// Throws for a key that FillTargets has not set.
 	/// </summary>
 	public Transform GetTarget(string s){
