@@ -35,7 +35,7 @@ public static partial class Scenes {
 		g.AddComponent<LineRenderer>();
 		Box(g, V(1, 2, 1), V(0, 1));
 		Box(g, V(10, 6, 4), V(-6, 3), true);
-		Box(Obj("OverEnemy", V(x, 22.25f), building.transform, "OverEnemy"), V(2, 3.5f, 4), trigger: true);
+		Box(Obj("OverEnemy", V(x, 22.5f), building.transform, "OverEnemy"), V(2, 3, 4), trigger: true);
 	}
 
 	static IEnumerable<GameObject> Obstacles() {
@@ -106,6 +106,7 @@ public static partial class Scenes {
 		looper.ground = new Material { name = "Ground" };
 		looper.groundSpeed = 0.5f;
 		looper.speed = 10;
+		looper.spawnZ = 0;
 
 		Box(Obj("Bound", V(0, -40), tag: "Bound"), V(400, 1, 20));
 	}

@@ -29,12 +29,6 @@ public class CarChaseTests {
 		host.Do("wait 3.5");
 	}
 
-	static void Wait(Host host, System.Func<bool> until, float seconds) {
-		for (float t = 0; t < seconds && !until(); t += 0.25f)
-			host.Do("wait 0.25");
-		Assert.True(until());
-	}
-
 	[Fact]
 	public void StartShowsTheTutorialOnceThenTheMissionBriefing() {
 		Host host = Play.Start();
@@ -104,14 +98,14 @@ public class CarChaseTests {
 		Play.Get<ControlCar>("Player").attackDistance = 0;
 		SetTarget car = Play.Get<SetTarget>("EnemyCar");
 		Transform first = car.target, second = first.GetComponent<SpawnPointScript>().next[0];
-		Wait(host, () => car.target != first, 10);
+		Play.Until(host, () => car.target != first, 10);
 		Assert.Same(second, car.target);
 		Vector3 outward = (second.position - second.GetComponent<SpawnPointScript>().next[0].position).normalized * 6;
 		host.Do("put Player " + (second.position.x + outward.x) + " 0 " + (second.position.z + outward.z));
-		Wait(host, () => car.target == Player, 10);
-		Wait(host, () => Fill("Health") < 1, 10);
+		Play.Until(host, () => car.target == Player, 10);
+		Play.Until(host, () => Fill("Health") < 1, 10);
 		Assert.Equal(0.83f, Fill("Health"), 3);
-		Wait(host, () => Time.timeScale == 0, 20);
+		Play.Until(host, () => Time.timeScale == 0, 20);
 		string screen = host.Do("show");
 		Assert.Contains("text GameOverPanel", screen);
 		Assert.Contains("GameOverHeader: Mission Failed", screen);
@@ -157,7 +151,7 @@ public class CarChaseTests {
 		EnemyScript es = Play.Find<EnemyScript>();
 		string[] tags = { "ExtendTime", "SlowEnemy", "PowerDash" };
 		GameObject Pickup() => Engine.sceneObjects.FirstOrDefault(g => tags.Contains(g.tag) && g.activeInHierarchy);
-		Wait(host, () => Pickup() != null, 21);
+		Play.Until(host, () => Pickup() != null, 21);
 		GameObject left = Pickup();
 		host.Do("wait 14.5");
 		Assert.True(left);
@@ -165,7 +159,7 @@ public class CarChaseTests {
 		Assert.False(left);
 		System.Collections.Generic.HashSet<string> seen = new System.Collections.Generic.HashSet<string>();
 		while (seen.Count < 3) {
-			Wait(host, () => Pickup() != null, 21);
+			Play.Until(host, () => Pickup() != null, 21);
 			GameObject pickup = Pickup();
 			seen.Add(pickup.tag);
 			host.Do("click TrafficRunnerScript.GotShot");

@@ -23,4 +23,11 @@ static class Play {
 	public static GameObject Named(string name) => Engine.sceneObjects.First(g => g.name == name);
 	public static T Get<T>(string name) => Named(name).GetComponent<T>();
 	public static T Find<T>() where T : Component => Object.FindObjectOfType<T>();
+
+	/// <summary>Runs the game a quarter second at a time until the condition holds.</summary>
+	public static void Until(Host host, System.Func<bool> condition, float seconds) {
+		for (float t = 0; t < seconds && !condition(); t += 0.25f)
+			host.Do("wait 0.25");
+		Assert.True(condition());
+	}
 }
