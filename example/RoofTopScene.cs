@@ -64,7 +64,7 @@ public static partial class Scenes {
 		rgm.distanceText = Text("Distance");
 		rgm.enemyText = Text("Enemies");
 		rgm.coinText = Text("Coins");
-		rgm.missionCompleteText = Text("MissionComplete", "Mission Complete", Obj("MissionCompletePopup").transform);
+		rgm.missionCompleteText = Text("MissionComplete", parent: Obj("MissionCompletePopup").transform);
 		rgm.missionCompleteText.transform.parent.gameObject.AddComponent<Animator>();
 		rgm.newGameThing = Panel("NewGamePanel", true);
 		Transform start = rgm.newGameThing.transform;

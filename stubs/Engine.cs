@@ -302,14 +302,15 @@ namespace UnityEngine {
 			LoadPending();
 		}
 
+		/// <summary>Checked as it goes, so what a message turns off gets no further message.</summary>
 		static IEnumerable<MonoBehaviour> Live() => objects.ToList()
 			.Where(g => !g.destroyed && g.activeInHierarchy)
 			.SelectMany(g => g.GetComponents<MonoBehaviour>())
-			.Where(mb => mb.enabled && mb.awoken);
+			.Where(mb => mb.enabled && mb.awoken && mb.gameObject.activeInHierarchy);
 
 		static void Broadcast(string method) {
 			foreach (MonoBehaviour mb in Live())
-				if (mb.started && !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy)
+				if (mb.started)
 					Call(mb, method);
 		}
 
