@@ -182,6 +182,7 @@ public class ForceGameManager : MonoBehaviour {
 		// Deletes all prefs and mission save files; LoadProgress then re-copies defaults from
 		// streaming assets.
 		PlayerPrefs.DeleteAll();
+		PlayerPrefs.SetInt("PlatformMaxLevel", platformMaxLevel);
 		foreach(string str in missionPath) {
 			if(File.Exists(str))
 				File.Delete(str);
@@ -251,17 +252,13 @@ public class ForceGameManager : MonoBehaviour {
 			if(!missions[i].GetField("isCompleted").b) {
 				sonaMission.text = missions[i].GetField("description").str;
 				sonaC.text = "" + missions[i].GetField("carTakeDown").i;
-				if(sonaC.text != "0")
-					sonaC.gameObject.SetActive(true);
+				sonaC.gameObject.SetActive(sonaC.text != "0");
 				sonaP.text = "" + missions[i].GetField("powerDash").i;
-				if(sonaP.text != "0")
-					sonaP.gameObject.SetActive(true);
+				sonaP.gameObject.SetActive(sonaP.text != "0");
 				sonaS.text = "" + missions[i].GetField("slowDown").i;
-				if(sonaS.text != "0")
-					sonaS.gameObject.SetActive(true);
+				sonaS.gameObject.SetActive(sonaS.text != "0");
 				sonaT.text = "" + missions[i].GetField("extraTime").i;
-				if(sonaT.text != "0")
-					sonaT.gameObject.SetActive(true);
+				sonaT.gameObject.SetActive(sonaT.text != "0");
 				break;
 			}
 		}

@@ -76,12 +76,17 @@ public class MenuTests {
 	public void ResetRemovesPrefsAndMissionFilesAndStartsAtLevelOne() {
 		Host host = Play.Start();
 		PlayerPrefs.SetInt("PlatformCurrentLevel", 3);
-		host.Do("load ForceGame");
 		PlayerPrefs.SetInt("CarChaseTutorial", 2);
 		string path = Path.Combine(Application.persistentDataPath, "trmissions.json");
-		File.WriteAllText(path, "[" + JsonUtility.ToJson(new TRMissionClass { description = "Done", isCompleted = true }) + "]");
+		File.WriteAllText(path, "[" + JsonUtility.ToJson(new TRMissionClass { description = "Done", isCompleted = true }) + ","
+			+ JsonUtility.ToJson(new TRMissionClass { description = "Grab", powerDash = 1, extraTime = 1 }) + "]");
+		host.Do("load ForceGame");
+		Assert.True(Play.Named("MalhotraPowerDashes").activeSelf);
 		host.Do("tap Music");
 		host.Do("click ForceGameManager.ClickResetGame");
+		Assert.False(Play.Named("MalhotraPowerDashes").activeSelf);
+		Assert.False(Play.Named("MalhotraMedipacks").activeSelf);
+		Assert.Equal(5, PlayerPrefs.GetInt("PlatformMaxLevel"));
 		Assert.False(PlayerPrefs.HasKey("CarChaseTutorial"));
 		Assert.Equal(1, PlayerPrefs.GetInt("PlatformCurrentLevel"));
 		Assert.Contains("Take down the enemy car.", File.ReadAllText(path));
