@@ -136,6 +136,7 @@ public static partial class Scenes {
 		walker.AddComponent<PedestrianController>();
 
 		Box(Obj("Wreck", V(-100, 0, -100), tag: "CarBody"), V(2, 1.5f, 4), V(0, 0.75f));
+		Obj("SceneClicks").AddComponent<SceneClicks>();
 	}
 
 	static GUITexture Pedal(string name, float x) {

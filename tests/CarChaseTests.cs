@@ -237,6 +237,8 @@ public class CarChaseTests {
 		Assert.DoesNotContain("text SaveMePanel", screen);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.Equal(false, Vungle.played.Last()["incentivized"]);
+		Assert.Contains("scene CarChase", host.Do("click SceneClicks.ClickRestart"));
+		Assert.Contains("scene ForceGame", host.Do("click SceneClicks.ClickHome"));
 	}
 
 	[Fact]
