@@ -91,10 +91,11 @@ public static partial class Scenes {
 		runner.AddComponent<Animator>();
 		rc.rgm = rgm;
 		rc.boundY = -10;
-		rc.gun = Obj("RunnerGun", V(0.5f, 2.5f), runner.transform);
+		// The gun is held at the height of an enemy's body (0 to 2), above the pickups (to 1.5).
+		rc.gun = Obj("RunnerGun", V(0.5f, 1.8f), runner.transform);
 		rc.gun.AddComponent<LineRenderer>();
-		rc.muzzleFlash = Obj("MuzzleFlash", V(1, 2.5f), runner.transform, active: false);
-		rc.nozzle = Obj("Nozzle", V(1, 2.5f), runner.transform);
+		rc.muzzleFlash = Obj("MuzzleFlash", V(1, 1.8f), runner.transform, active: false);
+		rc.nozzle = Obj("Nozzle", V(1, 1.8f), runner.transform);
 		rgm.player = rc;
 
 		Looper looper = Obj("Looper").AddComponent<Looper>();

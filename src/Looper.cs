@@ -58,7 +58,7 @@ public class Looper : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Places the two fixed buildings, then chains pooled obstacles so each one starts spawnOffsetX
+	/// Places the two starting buildings, then chains pooled obstacles so each one starts spawnOffsetX
 	/// after the previous one's right edge.
 	/// </summary>
 	void InitialSetup() {
@@ -70,12 +70,14 @@ public class Looper : MonoBehaviour {
 		// collider width to the right.
 		nextGo.transform.position = new Vector3 (diffX/2f - 1, spawnY, spawnZ);
 		nextGo.SetActive (true);
+		activeObstacles.Add (nextGo);
 		currentGo = nextGo;
 
 		nextGo = buildingZ;
 		float sizeX = nextGo.GetComponent<BoxCollider> ().size.x;
 		nextGo.transform.position = new Vector3 (diffX/2f+sizeX/2f+currentGo.transform.position.x+spawnOffsetX, spawnY, spawnZ);
 		nextGo.SetActive (true);
+		activeObstacles.Add (nextGo);
 		Transform gun = nextGo.transform.Find ("GunSpawn");
 		if (gun != null) {
 			GameObject tempGo = (GameObject) Instantiate (gunGo, gun.position, Quaternion.Euler (Vector3.up * 90f));
@@ -121,7 +123,7 @@ public class Looper : MonoBehaviour {
 
 		List<GameObject> toBeRemoved = new List<GameObject>();
 		for (int i = 0; i < activeObstacles.Count; i++) {
-			// Only pooled obstacles move; buildingY and buildingZ are never in activeObstacles.
+			// Every live obstacle moves, buildingY and buildingZ included.
 			activeObstacles [i].transform.position += Vector3.left * Time.deltaTime * speed;
 			if (activeObstacles [i].transform.position.x < resetX)
 				toBeRemoved.Add (activeObstacles [i]);

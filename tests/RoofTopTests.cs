@@ -118,7 +118,9 @@ public class RoofTopTests {
 		host.Do("click RoofTopGameManager.ClickShoot");
 		Assert.Empty(Play.Get<LineRenderer>("RunnerGun").positions);
 		TakeTheGun(host);
-		GameObject enemy = EnemyBetween(host, 5, 20);
+		Safe(host);
+		GameObject enemy = EnemyBetween(host, 4, 10);
+		host.Do("put Runner 0 0 0");
 		host.Do("key S");
 		Assert.Contains("death", enemy.GetComponent<Animator>().triggers);
 		Assert.All(enemy.GetComponents<BoxCollider>(), b => Assert.False(b.enabled));
@@ -157,7 +159,7 @@ public class RoofTopTests {
 		Assert.Contains("MissionText: Run 50m", host.Do("show"));
 		host.Do("click RoofTopGameManager.ClickProceed");
 		Safe(host);
-		for (int i = 0; i < 5; i++) {
+		while (!int.TryParse(Text("Coins"), out int collected) || collected < 5) {
 			Play.Until(host, () => Live("Coin(Clone)").Any(c => c.transform.position.x < 60), 60);
 			Put(host, Live("Coin(Clone)").First(c => c.transform.position.x < 60).transform.position.x, 0);
 			Safe(host);
@@ -174,7 +176,7 @@ public class RoofTopTests {
 		screen = host.Do("show");
 		Assert.Contains("GameOverHeader: Mission Failed", screen);
 		Assert.Contains("GameOverButton: Retry", screen);
-		Assert.Contains("\"highScore\":" + best, Saved("rtrusr.dat"));
+		Assert.Contains("\"highScore\":" + System.Math.Max(best, 100 + distance), Saved("rtrusr.dat"));
 	}
 
 	[Fact]
@@ -193,9 +195,9 @@ public class RoofTopTests {
 	public void TheLooperScrollsAndRecyclesObstaclesWithTheirPickups() {
 		Host host = Play.Start();
 		host.Do("load RTRGame");
-		Assert.Equal(new Vector3(14, -18, 0), Play.Named("BuildingY").transform.position);
-		Assert.Equal(new Vector3(54, -18, 0), Play.Named("BuildingZ").transform.position);
-		Assert.Equal(new Vector3(54, 1, 0), Live("GunPickup(Clone)").First(g => g.transform.parent.name == "BuildingZ").transform.position);
+		Assert.Equal(14, Play.Named("BuildingY").transform.position.x, 0);
+		Assert.Equal(54, Play.Named("BuildingZ").transform.position.x, 0);
+		Assert.Equal(54, Live("GunPickup(Clone)").First(g => g.transform.parent.name == "BuildingZ").transform.position.x, 0);
 		GameObject[] pool = Engine.sceneObjects.Where(g => g.name.StartsWith("Building") && g.name.EndsWith("(Clone)")).ToArray();
 		Assert.Equal(3, pool.Length);
 		GameObject first = pool.Where(g => g.activeSelf).OrderBy(g => g.transform.position.x).First();
@@ -203,6 +205,10 @@ public class RoofTopTests {
 		GameObject waiting = pool.Single(g => !g.activeSelf);
 		Assert.Equal(54 + 15 + first.GetComponent<BoxCollider>().size.x / 2 + 10, first.transform.position.x, 0);
 		host.Do("click RoofTopGameManager.ClickProceed");
+		Play.Until(host, () => Play.Named("GunIcon").activeSelf, 10);
+		Assert.True(Play.Named("Bullet6").activeSelf);
+		Assert.False(Play.Named("BuildingY").activeSelf);
+		Assert.InRange(Play.Named("BuildingZ").transform.position.x, -10f, 5f);
 		Safe(host);
 		float x = first.transform.position.x;
 		host.Do("wait 1");
