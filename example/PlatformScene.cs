@@ -79,7 +79,7 @@ public static partial class Scenes {
 		GameObject zip = Obj("Zipline", V(64, 0));
 		PlatformZipline zipline = zip.AddComponent<PlatformZipline>();
 		Animated(zip);
-		zipline.speed = 0.1f;
+		zipline.speed = 10f;
 		zipline.rope = Obj("Rope", V(0, 5), zip.transform).transform;
 		zipline.rope.localEulerAngles = V(0, 0, 60);
 		zipline.standingPoint = Obj("ZiplineStart", V(0.5f, 4), zip.transform).transform;

@@ -39,9 +39,9 @@ public class CarControllerJStoCS : MonoBehaviour {
 	
 	// Use this for initialization
 	void Awake () {
-		// With maxSpeed 150, drag starts rising above 75.
+		// With maxSpeed 150, drag starts rising above 75 and reaches maxDrag at 150.
 		dragStartVelocity = maxSpeed / 2;
-		dragMaxVelocity = maxSpeed / 2;
+		dragMaxVelocity = maxSpeed;
 		// Initialize below is passed maxSpeed itself, so the cap ends at maxSpeed, not this half
 		// value.
 		maxVelocity = maxSpeed / 2;

@@ -139,9 +139,9 @@ public class CarScript : MonoBehaviour {
 		transform.Rotate(Vector3.up * direction * steerSpeed * Time.deltaTime);
 		if(attackDist != 100f) {
 			// Speed scales with free space: with frontSafeDistance 10 and a hit at 4, speed is
-			// multiplied by 0.6.
+			// multiplied by 0.4.
 			transform.Translate(Vector3.forward * Time.deltaTime *
-			                    speed * (frontSafeDistance - attackDist) * moveAhead / frontSafeDistance);
+			                    speed * attackDist * moveAhead / frontSafeDistance);
 		} else {
 			transform.Translate(Vector3.forward * Time.deltaTime * speed * moveAhead);
 		}

@@ -150,8 +150,6 @@ public class Looper : MonoBehaviour {
 			return;
 		Transform gun = nextGo.transform.Find ("CoinSpawn");
 		if (gun != null) {
-			GameObject tempGo = (GameObject) Instantiate (gunGo, gun.position, Quaternion.Euler (Vector3.up * 90f));
-			tempGo.transform.SetParent (nextGo.transform);
 			for (int i = 0; i < 5; i++) {
 				GameObject coin = Instantiate (coinGo);
 				coin.transform.position = new Vector3 (gun.position.x + i, gun.position.y, gun.position.z);

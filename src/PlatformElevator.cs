@@ -55,7 +55,7 @@ public class PlatformElevator : MonoBehaviour {
 		if (readyToComeOut) {
 			player.transform.position = new Vector3 (player.transform.position.x, player.transform.position.y, -3f);
 			readyToComeOut = false;
-			elevatorIsMoving = false;
+			other.elevatorIsMoving = false;
 			player.use=OpenElevator;
 			player.ToggleControls (true);
 		} else
@@ -79,9 +79,9 @@ public class PlatformElevator : MonoBehaviour {
 		if (!elevatorIsOpen) {
 			anim.SetTrigger("OpenElevator");
 			hint = false;
+			elevatorIsOpen = true;
 		}else
 			MovePlayer();
-		elevatorIsOpen = true;
 	}
 
 	void OnTriggerEnter2D(Collider2D c) {

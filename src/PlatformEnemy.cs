@@ -80,8 +80,10 @@ public class PlatformEnemy : MonoBehaviour {
 	}
 
 	void OnTriggerExit2D(Collider2D c) {
-		if (c.tag == "Player")
+		if (c.tag == "Player") {
 			CancelInvoke ("Shoot");
+			playerInRange = false;
+		}
 	}
 
 }

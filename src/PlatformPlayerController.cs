@@ -87,8 +87,10 @@ public class PlatformPlayerController : MonoBehaviour {
 	void LoadCheckpoint() {
 		
 		bullets = cp.bullets;
-		if (bullets > 0)
-			gun.SetActive (true);
+		gun.SetActive (bullets > 0);
+		// The pickup of the last gun shows again when the checkpoint had no bullets.
+		if (lastgun != null)
+			lastgun.SetActive (bullets <= 0);
 		playerState = PlatformPlayerState.Idle;
 		controlsEnabled = true;
 		use = NoAction;
@@ -136,10 +138,12 @@ public class PlatformPlayerController : MonoBehaviour {
 	}
 
 	public void LeaveNav(int n) {
+		// Letting go of a stale button, the one opposite the way the player moves, does not stop
+		// the other one; only releasing the direction the player is moving in goes back to Idle.
+		if ((int)playerState == -n)
+			return;
 		anim.SetBool ("Move", false);
 		move = 0;
-		// Only releasing the direction the player is moving in goes back to Idle, so letting go of
-		// a stale button does not stop the other one.
 		if ((int)playerState == n)
 			playerState = PlatformPlayerState.Idle;
 	}

@@ -29,11 +29,10 @@ public class PlatformZipline : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         if (transportPlayer) {
-            // The step is speed units every frame, not per second. At speed 10 the player moves 10
-            // units down the rope each frame.
-            player.transform.position = player.transform.position + rope.up * -1 * speed;
+            // Speed is in units per second down the rope.
+            player.transform.position = player.transform.position + rope.up * -1 * speed * Time.deltaTime;
             // The wheel takes the same step, so it stays level with the player.
-            wheel.transform.position = wheel.transform.position + rope.up * -1 * speed;
+            wheel.transform.position = wheel.transform.position + rope.up * -1 * speed * Time.deltaTime;
         }
 	}
 

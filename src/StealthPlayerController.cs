@@ -84,8 +84,7 @@ public class StealthPlayerController : MonoBehaviour {
 			s = "DownLeft";
 			break;
 		}
-		// Any other value leaves the key empty, and GetTarget indexes its dictionary directly, so
-		// an unmatched key throws rather than returning null.
+		// Any other value leaves the key empty; GetTarget gives null for it and no move is made.
 		ClickMakeMove(s);
 	}
 

@@ -31,10 +31,12 @@ public class StealthReceiveTargetTap : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Throws for a key that FillTargets has not set.
+	/// Null for a key that FillTargets has not set.
 	/// </summary>
 	public Transform GetTarget(string s){
-		return target [s];
+		Transform t;
+		target.TryGetValue (s, out t);
+		return t;
 	}
 
 	public void FillTargets(){

@@ -94,11 +94,12 @@ public class TREnemyScript : MonoBehaviour {
 		float d = 1f;
 		RaycastHit rh;
 		// The line defaults to 1 unit and is shortened to whatever it hits within 5 units.
-		if(Physics.Raycast(nozzle.position, Vector3.forward, out rh, 5f)){
+		if(Physics.Raycast(nozzle.position, nozzle.forward, out rh, 5f)){
 			d = rh.distance;
 		} 
+		gunLine.enabled = true;
 		gunLine.SetPosition (0, nozzle.position);
-		gunLine.SetPosition (1, nozzle.position + Vector3.forward * d);
+		gunLine.SetPosition (1, nozzle.position + nozzle.forward * d);
 		Invoke ("DisableGunLine", 0.1f);
 		// Random gap of 0.5 to 1.2 seconds between shots.
 		float delay = Random.Range (0.5f, 1.2f);

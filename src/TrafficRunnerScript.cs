@@ -189,6 +189,7 @@ public class TrafficRunnerScript : MonoBehaviour {
          {
             es.healthDamage = 0.25f * es.totalHealth;
             doPowerDash = false;
+            pickupFill.enabled = false;
          }
          else
          {

@@ -29,6 +29,16 @@ public class CarChaseTests {
 		host.Do("wait 3.5");
 	}
 
+	/// <summary>How far the enemy car goes in a frame with the player's car the given gap ahead of it.</summary>
+	static float EnemyStep(Host host, float gap) {
+		Transform enemy = Play.Named("EnemyCar").transform;
+		enemy.eulerAngles = Vector3.zero;
+		Vector3 from = enemy.position;
+		host.Do("put Player " + (from.x + 0.5f) + " 0 " + (from.z + 4.2f + gap));
+		host.Do("wait 0.02");
+		return Vector3.Distance(from, enemy.position);
+	}
+
 	[Fact]
 	public void StartShowsTheTutorialOnceThenTheMissionBriefing() {
 		Host host = Play.Start();
@@ -77,6 +87,9 @@ public class CarChaseTests {
 		host.Do("wait 0.02");
 		Assert.Equal(150f, body.velocity.magnitude, 2);
 		Assert.Equal(1f, body.drag);
+		body.velocity = new Vector3(0, 0, 100);
+		host.Do("wait 0.02");
+		Assert.Equal(0.259f, body.drag, 3);
 		body.velocity = new Vector3(0, 0, 15);
 		host.Do("wait 0.05");
 		Assert.Equal(1.3f, Play.Get<AudioSource>("Player").pitch, 3);
@@ -96,6 +109,8 @@ public class CarChaseTests {
 	public void TheEnemyCarDrivesTheLoopThenChasesAndShootsThePlayerDown() {
 		Host host = Chase();
 		Play.Get<ControlCar>("Player").attackDistance = 0;
+		Assert.True(EnemyStep(host, 1) < EnemyStep(host, 4) / 2);
+		host.Do("put Player 30 0 -100");
 		SetTarget car = Play.Get<SetTarget>("EnemyCar");
 		Transform first = car.target, second = first.GetComponent<SpawnPointScript>().next[0];
 		Play.Until(host, () => car.target != first, 10);

@@ -45,6 +45,8 @@ public class PlatformTests {
 		Assert.True(PlayerAnim.GetBool("Move"));
 		host.Do("click PlatformPlayerController.PressNav -1");
 		Assert.Equal(270f, Player.transform.eulerAngles.y, 2);
+		host.Do("click PlatformPlayerController.LeaveNav 1");
+		Assert.True(PlayerAnim.GetBool("Move"));
 		host.Do("click PlatformPlayerController.LeaveNav -1");
 		Assert.False(PlayerAnim.GetBool("Move"));
 		host.Do("click PlatformPlayerController.ClickJump");
@@ -101,6 +103,7 @@ public class PlatformTests {
 		Visit(host, 20);
 		Visit(host, 16);
 		Visit(host, 20.2f);
+		Visit(host, 3);
 		Visit(host, 10);
 		host.Do("wait 1");
 		string screen = host.Do("show");
@@ -110,6 +113,8 @@ public class PlatformTests {
 		host.Do("click PlatformGameManager.ClickSaveMe");
 		Assert.True(Player.alive);
 		Assert.Equal(new Vector3(20, 0, -3), Player.transform.position);
+		Assert.False(Player.gun.activeSelf);
+		Assert.True(Play.Named("GunPickup").activeSelf);
 		Assert.Equal(true, Vungle.played[Vungle.played.Count - 1]["incentivized"]);
 		Assert.Equal(1f, Time.timeScale);
 		Visit(host, 82, -5);
@@ -188,6 +193,21 @@ public class PlatformTests {
 		host.Do("click ElevatorUp.ReadyToComeOut");
 		Assert.Equal(new Vector3(34, 8, -3), Player.transform.position);
 		Assert.Contains("OpenElevator", Play.Get<Animator>("ElevatorUp").triggers);
+		host.Do("click PlatformPlayerController.ClickUse");
+		Assert.Equal(-1f, Player.transform.position.z);
+		host.Do("click ElevatorUp.ReadyToMove");
+		host.Do("wait 0.1");
+		host.Do("click ElevatorDown.ReadyToComeOut");
+		Assert.Equal(new Vector3(34, 0, -3), Player.transform.position);
+		Visit(host, 40);
+		Visit(host, 34, 8);
+		host.Do("click PlatformPlayerController.ClickUse");
+		Assert.Equal(new Vector3(34, 8, -3), Player.transform.position);
+		Visit(host, 40, 5);
+		Visit(host, 34, 8);
+		Visit(host, 40, 5);
+		host.Do("click PlatformPlayerController.ClickUse");
+		Assert.Equal(new Vector3(40, 5, -3), Player.transform.position);
 	}
 
 	[Fact]

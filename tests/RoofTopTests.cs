@@ -106,6 +106,7 @@ public class RoofTopTests {
 		Safe(host);
 		Play.Until(host, () => Live("Coin(Clone)").Any(c => c.transform.position.x < 40), 60);
 		GameObject coin = Live("Coin(Clone)").Last();
+		Assert.DoesNotContain(Live("GunPickup(Clone)"), g => g.transform.parent == coin.transform.parent);
 		Put(host, coin.transform.position.x, 0);
 		Assert.False(coin);
 		Assert.Contains("Coins: 1", host.Do("show"));
@@ -232,6 +233,9 @@ public class RoofTopTests {
 		Put(host, enemy.transform.position.x - 6, 0);
 		Assert.Contains("shoot", anim.triggers);
 		GameObject bullet = Live("EnemyBullet(Clone)").First();
+		for (int i = 0; i < 40 && anim.triggers.Count(t => t == "shoot") < 2; i++)
+			Put(host, enemy.transform.position.x - 6, 3);
+		Assert.True(enemy.GetComponent<LineRenderer>().enabled);
 		Safe(host);
 		Assert.Contains("punch", anim.triggers);
 		Assert.True(bullet.transform.position.x < enemy.transform.position.x - 1);
