@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -47,8 +46,6 @@ public class RunnerController : MonoBehaviour {
 
 	bool overEnemyTrigger;
 	float handDownTime;
-
-	static Dictionary<string, int> kw;
 	
 	void Awake() {
 		rb = GetComponent<Rigidbody>();

@@ -97,8 +97,6 @@ public class TrafficRunnerScript : MonoBehaviour {
 
    Dictionary<string, object> adDictionary = new Dictionary<string, object>();
 
-   static System.Action<bool> lb;
-
    void Awake()
    {
       timerColor = new Color(0, 1, 0);
