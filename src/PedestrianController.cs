@@ -17,8 +17,8 @@ public class PedestrianController : MonoBehaviour {
       animator = GetComponent<Animator>();
       locomotion = new Locomotion(animator);
       TSTrafficAI tsTrafficAI = GetComponent<TSTrafficAI>();
-      tsTrafficAI.OnUpdateAI = new TSTrafficAI.OnUpdateAIDelegate(OnAIUpdate);
-      tsTrafficAI.UpdateCarSpeed = new TSTrafficAI.GetCarSpeedDelegate(UpdateSpeed);
+      tsTrafficAI.OnUpdateAI = OnAIUpdate;
+      tsTrafficAI.UpdateCarSpeed = UpdateSpeed;
    }
 
    private void UpdateSpeed(out float carSpeed)
@@ -35,7 +35,7 @@ public class PedestrianController : MonoBehaviour {
 
    void Update()
    {
-      if (!!animator)
+      if (animator)
       {
          // Frozen so collisions cannot tip the body; assigned only when it differs.
          if (body.constraints != RigidbodyConstraints.FreezeRotation)
