@@ -148,11 +148,11 @@ public class Looper : MonoBehaviour {
 		int perc = Random.Range (0, 10);
 		if (perc > 4)
 			return;
-		Transform gun = nextGo.transform.Find ("CoinSpawn");
-		if (gun != null) {
+		Transform coinSpawn = nextGo.transform.Find ("CoinSpawn");
+		if (coinSpawn != null) {
 			for (int i = 0; i < 5; i++) {
 				GameObject coin = Instantiate (coinGo);
-				coin.transform.position = new Vector3 (gun.position.x + i, gun.position.y, gun.position.z);
+				coin.transform.position = new Vector3 (coinSpawn.position.x + i, coinSpawn.position.y, coinSpawn.position.z);
 				coin.transform.SetParent (nextGo.transform);
 			}
 		}
