@@ -46,18 +46,18 @@ public class ForceGameManager : MonoBehaviour {
 		missionPath = new string[3];
 		missionFirstTime = new string[3];
 		characters = new string[3];
-		characters[0] = "Yash";
-		characters[1] = "K.K.Malhotra";
-		characters[2] = "Shiv";
+		characters[JOHN] = "Yash";
+		characters[SONAKSHI] = "K.K.Malhotra";
+		characters[TAHIR] = "Shiv";
 		gameScene = new string[3];
 
-		missionPath[0] = Application.persistentDataPath + "/rtrmission.json";
-		missionPath[1] = Application.persistentDataPath + "/trmissions.json";
-		missionPath[2] = Application.persistentDataPath + "/stealth.json";
+		missionPath[JOHN] = Application.persistentDataPath + "/rtrmission.json";
+		missionPath[SONAKSHI] = Application.persistentDataPath + "/trmissions.json";
+		missionPath[TAHIR] = Application.persistentDataPath + "/stealth.json";
 
-		missionFirstTime[0] = Application.streamingAssetsPath + "/rooftopmission.json";
-		missionFirstTime[1] = Application.streamingAssetsPath + "/trMissions.json";
-		missionFirstTime[2] = Application.streamingAssetsPath + "/stealth.json";
+		missionFirstTime[JOHN] = Application.streamingAssetsPath + "/rooftopmission.json";
+		missionFirstTime[SONAKSHI] = Application.streamingAssetsPath + "/trMissions.json";
+		missionFirstTime[TAHIR] = Application.streamingAssetsPath + "/stealth.json";
 
 		PlayerPrefs.SetInt("PlatformMaxLevel", platformMaxLevel);
 		platformCurrentLevel = PlayerPrefs.GetInt("PlatformCurrentLevel", 0);
@@ -69,9 +69,9 @@ public class ForceGameManager : MonoBehaviour {
 			platformCurrentLevel = platformMaxLevel;
 			PlayerPrefs.SetInt("PlatformCurrentLevel", platformCurrentLevel);
 		}
-		gameScene[0] = "PL" + platformCurrentLevel.ToString("00");
-		gameScene[1] = "CarChase";
-		gameScene[2] = "StealthGame";
+		gameScene[JOHN] = "PL" + platformCurrentLevel.ToString("00");
+		gameScene[SONAKSHI] = "CarChase";
+		gameScene[TAHIR] = "StealthGame";
 	}
 	
 	// Use this for initialization
@@ -193,7 +193,7 @@ public class ForceGameManager : MonoBehaviour {
 		sfx.isOn = true;
 		audioSFX.SetFloat("Volume", 0f);
 		platformCurrentLevel = 1;
-		gameScene[0] = "PL" + platformCurrentLevel.ToString("00");
+		gameScene[JOHN] = "PL" + platformCurrentLevel.ToString("00");
 		PlayerPrefs.SetInt("PlatformCurrentLevel", platformCurrentLevel);
 	}
 
@@ -233,15 +233,15 @@ public class ForceGameManager : MonoBehaviour {
 
 		// Reading SONAKSHI's mission data
 		string jsonString;
-		if(!File.Exists(missionPath[1])) {
+		if(!File.Exists(missionPath[SONAKSHI])) {
 			// Streaming assets may need WWW (e.g. inside an Android package); this busy-waits and
 			// blocks the frame until loaded.
-			WWW misWWW = new WWW(missionFirstTime[1]);
+			WWW misWWW = new WWW(missionFirstTime[SONAKSHI]);
 			while(!misWWW.isDone) {}
 			jsonString = misWWW.text;
-			File.WriteAllText(missionPath[1], jsonString);
+			File.WriteAllText(missionPath[SONAKSHI], jsonString);
 		} else {
-			jsonString = File.ReadAllText(missionPath[1]);
+			jsonString = File.ReadAllText(missionPath[SONAKSHI]);
 		}
 		
 		JSONObject jsonMissions = new JSONObject(jsonString, -2, false, false);
