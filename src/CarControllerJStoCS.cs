@@ -66,7 +66,7 @@ public class CarControllerJStoCS : MonoBehaviour {
 		sqrMaxVelocity = maxVelocity * maxVelocity;
 	}
 	//Used to control the car
-	public void DoTheThing(float v, float h){
+	public void Move(float v, float h){
 			// Only one of DriveMobile and Drive acts, chosen by mobileInput.
 			DriveMobile ();
 			Drive (v, h);

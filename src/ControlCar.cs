@@ -112,7 +112,7 @@ public class ControlCar : MonoBehaviour {
 			horizontal ++;
 		}
 
-		cc.DoTheThing(vertical, horizontal);
+		cc.Move(vertical, horizontal);
 	}
 
 	/// <summary>
